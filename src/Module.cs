@@ -1,0 +1,668 @@
+using System;
+
+internal partial class Module {
+  [System.Runtime.InteropServices.DllImport("msvcrt.dll", EntryPoint="malloc", CallingConvention=System.Runtime.InteropServices.CallingConvention.Cdecl)]
+  public static extern unsafe void* malloc(uint p0);
+  [System.Runtime.InteropServices.DllImport("msvcrt.dll", EntryPoint="free", CallingConvention=System.Runtime.InteropServices.CallingConvention.Cdecl)]
+  public static extern unsafe void free(void* p0);
+  [System.Runtime.InteropServices.DllImport("msvcrt.dll", EntryPoint="fclose", CallingConvention=System.Runtime.InteropServices.CallingConvention.Cdecl)]
+  public static extern unsafe int fclose(_iobuf* p0);
+  [System.Runtime.InteropServices.DllImport("msvcrt.dll", EntryPoint="fread", CallingConvention=System.Runtime.InteropServices.CallingConvention.Cdecl)]
+  public static extern unsafe uint fread(void* p0, uint p1, uint p2, _iobuf* p3);
+  [System.Runtime.InteropServices.DllImport("msvcrt.dll", EntryPoint="fopen", CallingConvention=System.Runtime.InteropServices.CallingConvention.Cdecl)]
+  public static extern unsafe _iobuf* fopen(sbyte* p0, sbyte* p1);
+  [System.Runtime.InteropServices.DllImport("msvcrt.dll", EntryPoint="_stat", CallingConvention=System.Runtime.InteropServices.CallingConvention.Cdecl)]
+  public static extern unsafe int _stat(sbyte* p0, _stat* p1);
+  [System.Runtime.InteropServices.DllImport("msvcrt.dll", EntryPoint="_access", CallingConvention=System.Runtime.InteropServices.CallingConvention.Cdecl)]
+  public static extern unsafe int _access(sbyte* p0, int p1);
+  [System.Runtime.InteropServices.DllImport("msvcrt.dll", EntryPoint="strstr", CallingConvention=System.Runtime.InteropServices.CallingConvention.Cdecl)]
+  public static extern unsafe sbyte* strstr(sbyte* p0, sbyte* p1);
+  [System.Runtime.InteropServices.DllImport("msvcrt.dll", EntryPoint="strcmp", CallingConvention=System.Runtime.InteropServices.CallingConvention.Cdecl)]
+  public static extern unsafe int strcmp(sbyte* p0, sbyte* p1);
+  [System.Runtime.InteropServices.DllImport("msvcrt.dll", EntryPoint="fputc", CallingConvention=System.Runtime.InteropServices.CallingConvention.Cdecl)]
+  public static extern unsafe int fputc(int p0, _iobuf* p1);
+  public static unsafe void* dp_malloc(uint size) {
+    void* ret_value;
+    ret_value = malloc(size);
+    return ret_value;
+  }
+  public static unsafe void dp_free(void* ptr) {
+    free(ptr);
+  }
+  public static void dp_init_vars() {
+    dp_afs_init_global_var();
+    dp_afs_init_nvm_blocks_data();
+  }
+  public static void dp_clean_vars() {
+    dp_clean_global_vars();
+  }
+  public static unsafe byte dp_get_char() {
+    byte ret_value;
+    if ((uint)(file_pointer) < file_length) {
+      byte c_char;
+      c_char = *(file_buffer + file_pointer);
+      file_pointer = file_pointer + 1;
+      ret_value = c_char;
+    }
+    else {
+      ret_value = 255;
+    }
+    return ret_value;
+  }
+  public static unsafe byte dp_rget_char() {
+    byte ret_value;
+    if ((uint)(file_pointer) < file_length) {
+      byte c_char;
+      c_char = *(file_buffer + file_pointer);
+      file_pointer = file_pointer - 1;
+      ret_value = c_char;
+    }
+    else {
+      ret_value = 255;
+    }
+    return ret_value;
+  }
+  public static unsafe byte dp_get_pos_char(uint pos) {
+    byte ret_value;
+    if ((uint)(pos) < file_length) {
+      byte c_char;
+      c_char = *(file_buffer + pos);
+      ret_value = c_char;
+    }
+    else {
+      ret_value = 255;
+    }
+    return ret_value;
+  }
+  public static int dp_fsetpos(uint pos) {
+    int ret_value;
+    ret_value = Convert.ToInt32(8);
+    if ((uint)(pos) < file_length) {
+      file_pointer = pos;
+      ret_value = Convert.ToInt32(0);
+    }
+    return ret_value;
+  }
+  public static int dp_isspace(byte ch) {
+    int flag;
+    if (((ushort)(ch) < 9 || (ushort)(ch) > 13) && (int)(ch) != 32) {
+      flag = Convert.ToInt32(0);
+    }
+    else {
+      flag = Convert.ToInt32(1);
+    }
+    return flag;
+  }
+  public static int dp_ishexchar(byte ch) {
+    int flag;
+    if (((ushort)(ch) >= 48 && (ushort)(ch) <= 57) || ((ushort)(ch) >= 65 && (ushort)(ch) <= 70) || ((ushort)(ch) >= 97 && (ushort)(ch) <= 102)) {
+      flag = Convert.ToInt32(1);
+    }
+    else {
+      flag = Convert.ToInt32(0);
+    }
+    return flag;
+  }
+  public static byte dp_convtohexvalue(byte ch) {
+    byte ret_value;
+    ret_value = 0;
+    if ((ushort)(ch) >= 48 && (ushort)(ch) <= 57) {
+      ret_value = unchecked(((byte)(ushort)(((ushort)(ch)) - 48)));
+    }
+    else if ((ushort)(ch) >= 65 && (ushort)(ch) <= 90) {
+      ret_value = unchecked(((byte)(ushort)(((ushort)(ch)) + 10 - 65)));
+    }
+    else if ((ushort)(ch) >= 97 && (ushort)(ch) <= 122) {
+      ret_value = unchecked(((byte)(ushort)(((ushort)(ch)) + 10 - 97)));
+    }
+    else {
+      ret_value = 255;
+    }
+    return ret_value;
+  }
+  public static byte dp_get_real_char() {
+    byte ret_value;
+    ret_value = Convert.ToByte(0xff);
+    for (;;) {
+      ret_value = dp_get_char();
+      if (dp_isspace(ret_value) == 0 || (ushort)(ret_value) == 255) {
+        break;
+      }
+    }
+    return ret_value;
+  }
+  public static byte dp_6bit_char(byte ch) {
+    byte ret_value;
+    ret_value = Convert.ToByte(0);
+    if ((ushort)(ch) >= 48 && (ushort)(ch) <= 57) {
+      ret_value = unchecked(((byte)(ushort)(((ushort)(ch)) - (ushort)48)));
+    }
+    else if ((ushort)(ch) >= 65 && (ushort)(ch) <= 90) {
+      ret_value = unchecked(((byte)(ushort)(((ushort)((ushort)(((ushort)(ch)) + (ushort)10))) - (ushort)65)));
+    }
+    else if ((ushort)(ch) >= 97 && (ushort)(ch) <= 122) {
+      ret_value = unchecked(((byte)(ushort)(((ushort)((ushort)(((ushort)(ch)) + (ushort)36))) - (ushort)97)));
+    }
+    else if ((ushort)(ch) == 95) {
+      ret_value = Convert.ToByte(62);
+    }
+    else if ((ushort)(ch) == 64) {
+      ret_value = Convert.ToByte(63);
+    }
+    else {
+      ret_value = Convert.ToByte(255);
+    }
+    return ret_value;
+  }
+  public static uint dp_fetch_bits_func(int nbits) {
+    uint ret_value;
+    byte ch;
+    byte c_value;
+    ret_value = 0;
+    while ((int)(dp_fetch_bits) < nbits) {
+      ch = dp_get_real_char();
+      c_value = dp_6bit_char(ch);
+      dp_fetch_value = dp_fetch_value | ((uint)(c_value) << (int)(dp_fetch_bits));
+      dp_fetch_bits = dp_fetch_bits + 6;
+    }
+    ret_value = dp_fetch_value;
+    dp_fetch_value = dp_fetch_value >> nbits;
+    dp_fetch_bits = dp_fetch_bits - nbits;
+    return ret_value;
+  }
+  public static unsafe void dp_read_bool_compressed(byte* @out, uint out_size) {
+    uint i;
+    uint out_len;
+    uint file_index;
+    uint unused_length;
+    int num_cmprlit;
+    int bounce_len;
+    uint check_unused;
+    int copy_length;
+    uint bounce_pos;
+    int copy_pos;
+    uint file_length;
+    unused_length = Convert.ToUInt32(0x1fff);
+    i = 0;
+    file_length = 0;
+    file_length = dp_fetch_bits_func(8) & 0xff;
+    file_length = file_length | ((dp_fetch_bits_func(8) & 0xff) << 8);
+    file_length = file_length | ((dp_fetch_bits_func(8) & 0xff) << 16);
+    file_length = file_length | ((dp_fetch_bits_func(8) & 0xff) << 24);
+    if (file_length > out_size) {
+      file_length = out_size;
+    }
+    while (i < file_length) {
+      num_cmprlit = unchecked((int)dp_fetch_bits_func(1)) & 1;
+      if (num_cmprlit == 0) {
+        out_len = dp_fetch_bits_func(24);
+        if (file_length - i > 3) {
+          copy_length = 3;
+        }
+        else {
+          copy_length = Convert.ToInt32(file_length - i);
+        }
+        for (bounce_len = 0; bounce_len < copy_length; bounce_len++) {
+          @out[i] = Convert.ToByte(((byte)((byte)((ushort)(((int)(out_len))) & (ushort)255))));
+          i++;
+          out_len = out_len >> 8;
+        }
+      }
+      else {
+        file_index = 0;
+        if (i > unused_length) {
+          out_len = unused_length;
+        }
+        else {
+          out_len = i;
+        }
+        while (out_len != 0) {
+          file_index++;
+          out_len = out_len >> 1;
+        }
+        check_unused = unchecked(((uint)((uint)(int.MinValue >> (int)(31 - file_index)))));
+        check_unused = ~check_unused;
+        bounce_pos = check_unused & (uint)(dp_fetch_bits_func((int)file_index));
+        copy_pos = unchecked((int)dp_fetch_bits_func(8)) & 0xff;
+        if (bounce_pos > i) {
+          return;
+        }
+        bounce_pos = i - bounce_pos;
+        while (copy_pos > 0 && i < out_size) {
+          @out[i] = @out[bounce_pos];
+          i++;
+          bounce_pos++;
+          copy_pos--;
+        }
+      }
+    }
+  }
+  public static unsafe void dp_caluclate_designer_version(sbyte* pRetValue, sbyte* designer_version) {
+    int len;
+    len = 0;
+    while (((int)(*(pRetValue + len))) != 0) {
+      len++;
+    }
+    int i;
+    int v;
+    v = 1;
+    for (i = 0; i < 4; i++) {
+      v = 1;
+      *(designer_version + i) = 0;
+      for (;;) {
+        len--;
+        if (len < 0 || (int)(*(pRetValue + len)) == '.') {
+          break;
+        }
+        if ((int)(*(pRetValue + len)) >= '0' && (int)(*(pRetValue + len)) <= '9') {
+          *(designer_version + i) = unchecked(((sbyte)((int)(*(designer_version + i)) + (((int)(*(pRetValue + len))) - '0') * v)));
+          v = v * Convert.ToInt32(10);
+        }
+      }
+    }
+  }
+  public static unsafe int dp_atol(byte* @string) {
+    int ret_value;
+    int v;
+    int i;
+    v = 0;
+    for (i = 0; ((ushort)(@string[i])) >= '0' && ((ushort)(@string[i])) <= '9'; i++) {
+      v = v * Convert.ToInt32(10) + (((ushort)(@string[i])) - '0');
+    }
+    ret_value = Convert.ToInt32(v);
+    return ret_value;
+  }
+  public static unsafe uint dp_atoul16(byte* @string) {
+    uint ret_value;
+    byte* string_data;
+    byte chr;
+    byte chr_val;
+    uint out_val;
+    chr_val = 0;
+    out_val = 0;
+    string_data = @string;
+    chr = *string_data;
+    string_data = string_data + 1;
+    while (dp_isspace(chr) != 0) {
+      chr = *string_data;
+      string_data = string_data + 1;
+    }
+    if ((ushort)(chr) == '0') {
+      if ((int)(*string_data) == 'x' || (int)(*string_data) == 'X') {
+        string_data = string_data + 1;
+        chr = *string_data;
+        string_data = string_data + 1;
+      }
+    }
+    if ((ushort)(chr) == '$') {
+      chr = *string_data;
+      string_data = string_data + 1;
+    }
+    chr_val = dp_convtohexvalue(chr);
+    while ((ushort)(chr_val) != 255) {
+      out_val = out_val * (uint)((ushort)16);
+      out_val = out_val + Convert.ToUInt32(chr_val);
+      chr = *string_data;
+      string_data = string_data + 1;
+      chr_val = dp_convtohexvalue(chr);
+    }
+    ret_value = out_val;
+    return ret_value;
+  }
+  public static unsafe void dp_strncpy(byte* left, byte* right, int count) {
+    byte rc;
+    do {
+      left[0] = right[0];
+      rc = right[0];
+      left = left + 1;
+      right = right + 1;
+      count--;
+    } while (rc != 0 && count != 0);
+  }
+  public static byte dp_to_upper(byte ch) {
+    int c;
+    c = 0;
+    if (ch >= 97 && ch <= 122) {
+      c = ch + 65 - 97;
+    }
+    else {
+      c = ch;
+    }
+    return unchecked(((byte)c));
+  }
+  public static unsafe int dp_strnicmp(byte* left, byte* right, int count) {
+    int ret_value;
+    int rc;
+    byte c1;
+    byte c2;
+    rc = 0;
+    do {
+      c1 = dp_to_upper(left[0]);
+      c2 = dp_to_upper(right[0]);
+      rc = c1 - c2;
+      left = left + 1;
+      right = right + 1;
+      count--;
+    } while (rc == 0 && count > 0 && c1 != 0 && c2 != 0);
+    ret_value = rc;
+    return ret_value;
+  }
+  public static unsafe int dp_stricmp(byte* left, byte* right) {
+    int ret_value;
+    int rc;
+    byte c1;
+    byte c2;
+    rc = 0;
+    do {
+      c1 = dp_to_upper(left[0]);
+      c2 = dp_to_upper(right[0]);
+      rc = c1 - c2;
+      left = left + 1;
+      right = right + 1;
+    } while (rc == 0 && c1 != 0 && c2 != 0);
+    ret_value = rc;
+    return ret_value;
+  }
+  public static unsafe int dp_strstr(byte* left, byte* right) {
+    int ret_value;
+    byte* right_start;
+    int rc;
+    int hit_pos;
+    rc = 0;
+    hit_pos = 0;
+    rc = 0;
+    byte c1, c2;
+    hit_pos = 0;
+    right_start = right;
+    c1 = dp_to_upper(left[0]);
+    c2 = dp_to_upper(right[0]);
+    while (c1 != 0 && c2 != 0) {
+      if (c1 == 0 && c2 != 0) {
+        rc = 0;
+      }
+      else if (c1 == c2) {
+        if (rc == 0) {
+          rc = hit_pos;
+        }
+        hit_pos = hit_pos + 1;
+        left = left + 1;
+        right = right + 1;
+      }
+      else {
+        right = right_start;
+        if (rc == 0) {
+          left = left + 1;
+          hit_pos = hit_pos + 1;
+        }
+        else {
+          rc = 0;
+        }
+      }
+      c1 = dp_to_upper(left[0]);
+      c2 = dp_to_upper(right[0]);
+    }
+    ret_value = rc;
+    return ret_value;
+  }
+  public static unsafe void dp_compute_crc(ushort* pCrc_register, byte in_byte) {
+    ushort crc_register;
+    byte data;
+    byte j;
+    byte entry_xor;
+    data = in_byte;
+    crc_register = pCrc_register[0];
+    for (j = 0; (ushort)(j) < 8; j++) {
+      entry_xor = ((byte)((byte)((byte)(unchecked(((byte)(ushort)((byte)(data) ^ (byte)(crc_register))))) & Convert.ToByte(1))));
+      crc_register = ((ushort)((ushort)(((ushort)(crc_register)) >> 1)));
+      if (entry_xor != 0) {
+        crc_register = ((ushort)((ushort)((ushort)(crc_register) ^ (ushort)33800)));
+      }
+      data = ((byte)((byte)(((byte)(data)) >> 1)));
+    }
+    pCrc_register[0] = crc_register;
+  }
+  public static unsafe int dp_afs_read_DPINT_var(int* pRetVarValue) {
+    int ret_value;
+    byte c;
+    byte flag;
+    c = 0;
+    flag = Convert.ToByte(0);
+    pRetVarValue[0] = 0;
+    do {
+      c = dp_get_char();
+    } while (dp_isspace(c) != 0);
+    do {
+      if (dp_isspace(c) != 0 || (ushort)(c) == 59 || (ushort)(c) == 255) {
+        flag = Convert.ToByte(1);
+        continue;
+      }
+      pRetVarValue[0] = pRetVarValue[0] * Convert.ToInt32(10);
+      pRetVarValue[0] = pRetVarValue[0] + ((ushort)(c) - 48);
+      c = dp_get_char();
+    } while (((ushort)(flag)) == 0);
+    ret_value = 0;
+    return ret_value;
+  }
+  public static unsafe int dp_check_string(byte* pString, int StringLength) {
+    int ret_value;
+    int i;
+    byte c;
+    int ret_val;
+    ret_val = 0;
+    i = 0;
+    c = Convert.ToByte(0);
+    for (i = 0; i < StringLength; i++) {
+      do {
+        c = dp_get_char();
+      } while ((ushort)(c) == 0xa);
+      if ((ushort)(c) == 0xff) {
+        return Convert.ToInt32(4);
+      }
+      if ((ushort)(c) != pString[i]) {
+        ret_val = Convert.ToInt32(1);
+        i = StringLength;
+      }
+    }
+    ret_value = ret_val;
+    return ret_value;
+  }
+  public static int dp_skip_line() {
+    int ret_value;
+    byte c_value;
+    c_value = 0;
+    do {
+      c_value = dp_get_char();
+      if ((ushort)(c_value) == 0xff) {
+        return Convert.ToInt32(4);
+      }
+    } while ((ushort)(c_value) != 0xa);
+    ret_value = 0;
+    return ret_value;
+  }
+  public static unsafe int dp_read_NOTE_var(byte* f_buffer, uint f_length, byte* pVarName, uint ulVarLength, byte** ppRetVarValue) {
+    byte c;
+    byte squote_string, dquote_string;
+    byte* end_code;
+    uint start_offset;
+    uint file_offset;
+    uint save_pos;
+    int length;
+    int rc;
+    ushort line_start;
+    byte ret_val;
+    squote_string = Convert.ToByte(0);
+    dquote_string = Convert.ToByte(0);
+    line_start = Convert.ToUInt16(0);
+    length = 0;
+    start_offset = 0;
+    file_offset = 0;
+    save_pos = 0;
+    rc = 0;
+    end_code = null;
+    ret_val = Convert.ToByte(0);
+    c = Convert.ToByte(0);
+    file_pointer = Convert.ToUInt32(0);
+    file_buffer = f_buffer;
+    file_length = f_length;
+    for (;;) {
+      if (!(((ushort)(ret_val)) == 0)) {
+        break;
+      }
+      c = dp_get_char();
+      if ((ushort)(c) == 0xff) {
+        return Convert.ToInt32(4);
+      }
+      if ((ushort)(squote_string) == 0 && (int)(c) == '\'') {
+        squote_string = Convert.ToByte(1);
+      }
+      if ((ushort)(dquote_string) == 0 && (int)(c) == '"') {
+        dquote_string = Convert.ToByte(1);
+      }
+      if (dquote_string != 0 && squote_string == 0 && line_start == 0) {
+        start_offset = file_pointer;
+        if (dp_strnicmp(file_buffer + start_offset, pVarName, unchecked(((int)(int)(ulVarLength)))) == 0) {
+          rc = dp_fsetpos(start_offset + ulVarLength);
+          if (rc != 0) {
+            return rc;
+          }
+          c = dp_get_char();
+          while (((ushort)(c)) != 0xff && dp_isspace(c) != 0) {
+            c = dp_get_char();
+          }
+          if ((ushort)(c) != '"') {
+            continue;
+          }
+          c = dp_get_char();
+          while (((ushort)(c)) != 0xff && dp_isspace(c) != 0) {
+            c = dp_get_char();
+          }
+          if ((ushort)(c) != '"') {
+            return Convert.ToInt32(4);
+          }
+          file_offset = file_pointer;
+          c = dp_get_char();
+          while (((ushort)(c)) != 0xff && ((ushort)(c)) != '"') {
+            c = dp_get_char();
+          }
+          if ((ushort)(c) != '"') {
+            return Convert.ToInt32(4);
+          }
+          save_pos = file_pointer - 1;
+          length = Convert.ToInt32(((uint)save_pos - file_offset));
+          end_code = unchecked(((byte*)(dp_malloc(unchecked(((uint)(int)(length + 1)))))));
+          if (end_code == null) {
+            return Convert.ToInt32(1);
+          }
+          ppRetVarValue[0] = end_code;
+          dp_strncpy(end_code, file_buffer + file_offset, length);
+          end_code[length] = 0;
+          ret_val = Convert.ToByte(1);
+          return Convert.ToInt32(0);
+        }
+        line_start = Convert.ToUInt16(1);
+      }
+      if (((ushort)(squote_string)) != 0) {
+        if (((ushort)(c)) == 13 || ((ushort)(c)) == 10) {
+          squote_string = Convert.ToByte(0);
+          continue;
+        }
+      }
+      if (((ushort)(dquote_string)) != 0 && ((ushort)(c)) == '"') {
+        dquote_string = Convert.ToByte(0);
+        line_start = Convert.ToUInt16(0);
+      }
+    }
+    return Convert.ToInt32(4);
+  }
+  public static unsafe int dp_afs_getbitvalue(byte* pVar, uint ulBit) {
+    int ret_value;
+    if ((pVar[(int)(ulBit >> 3)] & (1 << ((int)(ulBit & 7)))) != 0) {
+      ret_value = Convert.ToInt32(1);
+    }
+    else {
+      ret_value = Convert.ToInt32(0);
+    }
+    return ret_value;
+  }
+  public static unsafe void dp_afs_setbitvalue(byte* pVar, uint ulBit, int iBoolValue) {
+    if (iBoolValue != 0) {
+      pVar[(int)(ulBit >> 3)] = unchecked(((byte)(pVar[(int)(ulBit >> 3)] | (1 << ((int)(ulBit & 7))))));
+    }
+    else {
+      pVar[(int)(ulBit >> 3)] = unchecked(((byte)(pVar[(int)(ulBit >> 3)] & ~(1 << ((int)(ulBit & 7))))));
+    }
+  }
+  public static byte dp_convtochar(byte ch) {
+    byte ret_value;
+    ret_value = 32;
+    if (ch >= 0 && ch <= 9) {
+      ret_value = unchecked(((byte)(ushort)(((ushort)(ch)) + 48)));
+    }
+    else if (ch > 9 && ch <= 15) {
+      ret_value = unchecked(((byte)(ushort)(((ushort)(ch)) + 65 - 10)));
+    }
+    return ret_value;
+  }
+  public static unsafe void dp_copy_boolean_array(byte* pDest, uint ulDestBegin, uint ulDestEnd, byte* pSource, uint ulSrcBegin, uint ulSrcEnd) {
+    uint src_index;
+    uint dest_index;
+    int flag;
+    if (ulSrcBegin <= ulSrcEnd || ulDestBegin <= ulDestEnd) {
+      return;
+    }
+    src_index = ulSrcEnd;
+    dest_index = ulDestEnd;
+    while (dest_index <= ulDestBegin) {
+      if ((pSource[(int)(src_index >> 3)] & (1 << ((int)(src_index & 7)))) != 0) {
+        flag = Convert.ToInt32(1);
+      }
+      else {
+        flag = Convert.ToInt32(0);
+      }
+      if (flag != 0) {
+        pDest[(int)(dest_index >> 3)] = unchecked(((byte)(pDest[(int)(dest_index >> 3)] | (1 << ((int)(dest_index & 7))))));
+      }
+      else {
+        pDest[(int)(dest_index >> 3)] = unchecked(((byte)(pDest[(int)(dest_index >> 3)] & ~(1 << ((int)(dest_index & 7))))));
+      }
+      src_index++;
+      dest_index++;
+    }
+  }
+  public static unsafe int dp_stp_INT4_func(byte* pBuf, uint ulEnd) {
+    int ret_value;
+    int i;
+    i = 0;
+    ret_value = 0;
+    for (i = 0; i < 4; i++) {
+      if ((pBuf[(int)(ulEnd >> 3)] & (1 << ((int)(ulEnd & 7)))) != 0) {
+        ret_value = ret_value | (1 << i);
+      }
+      ulEnd++;
+    }
+    return ret_value;
+  }
+  public static unsafe uint dp_stp_INT16_func(byte* pBuf, uint ulEnd) {
+    uint value;
+    uint byte_index;
+    int bit_index;
+    byte_index = ulEnd >> 3;
+    bit_index = Convert.ToInt32(ulEnd & 7);
+    if (bit_index != 0) {
+      value = Convert.ToUInt32((pBuf[byte_index]) | (((uint)(pBuf[byte_index + 1])) << 8) | (((uint)(pBuf[byte_index + 2])) << 16));
+      value = value >> bit_index;
+      value = value & 0xffff;
+      return value;
+    }
+    return ((uint)(pBuf[byte_index]) | (((uint)(pBuf[byte_index + 1])) << 8));
+  }
+  public static unsafe void dp_make_dword(byte* pBuf, uint ulNum) {
+    pBuf[0] = unchecked(((byte)(ulNum)));
+    pBuf[1] = unchecked(((byte)(ulNum >> 8)));
+    pBuf[2] = unchecked(((byte)(ulNum >> 16)));
+    pBuf[3] = unchecked(((byte)(ulNum >> 24)));
+  }
+  public static unsafe uint dp_get_dword(byte* pBuf) {
+    return Convert.ToUInt32((*pBuf) | (((uint)(pBuf[1])) << 8) | (((uint)(pBuf[2])) << 16) | (((uint)(pBuf[3])) << 24));
+  }
+}
