@@ -33,6 +33,34 @@ public unsafe class ModuleTests {
   }
 
   [Fact]
+  public void AllocatesAndFreesThroughTheCRuntime() {
+    byte* p = (byte*)Module.dp_malloc(64);
+    p[0] = 1;
+    p[63] = 2;
+    Assert.Equal(3, p[0] + p[63]);
+    Module.dp_free(p);
+  }
+
+  static int ReadNote(string text, string name, out string value) {
+    byte* found = null;
+    int rc = Module.dp_read_NOTE_var(Str(text), (uint)text.Length, Str(name), (uint)name.Length, &found);
+    value = found == null ? null : Marshal.PtrToStringAnsi((nint)found);
+    Module.dp_free(found);
+    return rc;
+  }
+
+  [Fact]
+  public void ReadsNoteValuesSkippingComments() {
+    string text = "' NOTE \"DESIGN\" \"comment\";\nNOTE \"DATE\" \"2026\";\nNOTE \"DESIGN\" \"top\";\n";
+    Assert.Equal(0, ReadNote(text, "design", out string design));
+    Assert.Equal("top", design);
+    Assert.Equal(0, ReadNote(text, "DATE", out string date));
+    Assert.Equal("2026", date);
+    Assert.Equal(4, ReadNote(text, "TOOL", out string tool));
+    Assert.Null(tool);
+  }
+
+  [Fact]
   public void ReadsTheBufferForwardBackAndByPosition() {
     Load("ab \n  cd\nNOTE");
     Assert.Equal('a', (char)Module.dp_get_char());
