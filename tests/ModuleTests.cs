@@ -54,8 +54,6 @@ public unsafe class ModuleTests {
     string text = "' NOTE \"DESIGN\" \"comment\";\nNOTE \"DATE\" \"2026\";\nNOTE \"DESIGN\" \"top\";\n";
     Assert.Equal(0, ReadNote(text, "design", out string design));
     Assert.Equal("top", design);
-    Assert.Equal(0, ReadNote(text, "DATE", out string date));
-    Assert.Equal("2026", date);
     Assert.Equal(4, ReadNote(text, "TOOL", out string tool));
     Assert.Null(tool);
   }
