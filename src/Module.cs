@@ -109,10 +109,10 @@ internal partial class Module {
     if ((ushort)(ch) >= 48 && (ushort)(ch) <= 57) {
       ret_value = unchecked(((byte)(ushort)(((ushort)(ch)) - 48)));
     }
-    else if ((ushort)(ch) >= 65 && (ushort)(ch) <= 90) {
+    else if ((ushort)(ch) >= 65 && (ushort)(ch) <= 70) {
       ret_value = unchecked(((byte)(ushort)(((ushort)(ch)) + 10 - 65)));
     }
-    else if ((ushort)(ch) >= 97 && (ushort)(ch) <= 122) {
+    else if ((ushort)(ch) >= 97 && (ushort)(ch) <= 102) {
       ret_value = unchecked(((byte)(ushort)(((ushort)(ch)) + 10 - 97)));
     }
     else {
@@ -311,6 +311,9 @@ internal partial class Module {
   }
   public static unsafe void dp_strncpy(byte* left, byte* right, int count) {
     byte rc;
+    if (count <= 0) {
+      return;
+    }
     do {
       left[0] = right[0];
       rc = right[0];
@@ -376,9 +379,10 @@ internal partial class Module {
     right_start = right;
     c1 = dp_to_upper(left[0]);
     c2 = dp_to_upper(right[0]);
-    while (c1 != 0 && c2 != 0) {
+    while (c2 != 0) {
       if (c1 == 0 && c2 != 0) {
         rc = 0;
+        break;
       }
       else if (c1 == c2) {
         if (rc == 0) {
@@ -607,7 +611,7 @@ internal partial class Module {
     uint src_index;
     uint dest_index;
     int flag;
-    if (ulSrcBegin <= ulSrcEnd || ulDestBegin <= ulDestEnd) {
+    if (ulSrcBegin < ulSrcEnd || ulDestBegin < ulDestEnd) {
       return;
     }
     src_index = ulSrcEnd;

@@ -146,12 +146,15 @@ public unsafe class ModuleTests {
     Assert.Equal("abc", Marshal.PtrToStringAnsi((nint)copy));
     Module.dp_strncpy(copy, Str("xyz"), 2);
     Assert.Equal("xyc", Marshal.PtrToStringAnsi((nint)copy));
+    Module.dp_strncpy(copy, Str("q"), 0);
+    Assert.Equal("xyc", Marshal.PtrToStringAnsi((nint)copy));
     Assert.Equal(0, Module.dp_strnicmp(Str("NOTE x"), Str("note y"), 4));
     Assert.True(Module.dp_strnicmp(Str("abc"), Str("abd"), 3) < 0);
     Assert.Equal(0, Module.dp_stricmp(Str("Hello"), Str("HELLO")));
     Assert.True(Module.dp_stricmp(Str("b"), Str("a")) > 0);
     Assert.Equal(2, Module.dp_strstr(Str("xxNOTE"), Str("note")));
     Assert.Equal(0, Module.dp_strstr(Str("xxNOTE"), Str("data")));
+    Assert.Equal(0, Module.dp_strstr(Str("xxNO"), Str("note")));
   }
 
   [Fact]
@@ -177,8 +180,8 @@ public unsafe class ModuleTests {
     Assert.Equal(0x123au, Module.dp_stp_INT16_func(src, 4));
     Module.dp_copy_boolean_array(buf, 11, 4, src, 7, 0);
     Assert.Equal(new byte[] { 0x50, 0x0a }, new[] { buf[0], buf[1] });
-    Module.dp_copy_boolean_array(buf, 4, 4, src, 0, 0);
-    Assert.Equal(0x50, buf[0]);
+    Module.dp_copy_boolean_array(buf, 4, 4, src, 1, 1);
+    Assert.Equal(0x40, buf[0]);
     Module.dp_make_dword(buf, 0x12345678);
     Assert.Equal(new byte[] { 0x78, 0x56, 0x34, 0x12 }, new[] { buf[0], buf[1], buf[2], buf[3] });
     Assert.Equal(0x12345678u, Module.dp_get_dword(buf));
