@@ -2,25 +2,25 @@ using System;
 
 internal partial class Module {
   [System.Runtime.InteropServices.DllImport("msvcrt.dll", EntryPoint="malloc", CallingConvention=System.Runtime.InteropServices.CallingConvention.Cdecl)]
-  public static extern unsafe void* malloc(uint p0);
+  public static extern unsafe void* malloc(uint size);
   [System.Runtime.InteropServices.DllImport("msvcrt.dll", EntryPoint="free", CallingConvention=System.Runtime.InteropServices.CallingConvention.Cdecl)]
-  public static extern unsafe void free(void* p0);
+  public static extern unsafe void free(void* ptr);
   [System.Runtime.InteropServices.DllImport("msvcrt.dll", EntryPoint="fclose", CallingConvention=System.Runtime.InteropServices.CallingConvention.Cdecl)]
-  public static extern unsafe int fclose(_iobuf* p0);
+  public static extern unsafe int fclose(_iobuf* stream);
   [System.Runtime.InteropServices.DllImport("msvcrt.dll", EntryPoint="fread", CallingConvention=System.Runtime.InteropServices.CallingConvention.Cdecl)]
-  public static extern unsafe uint fread(void* p0, uint p1, uint p2, _iobuf* p3);
+  public static extern unsafe uint fread(void* buffer, uint size, uint count, _iobuf* stream);
   [System.Runtime.InteropServices.DllImport("msvcrt.dll", EntryPoint="fopen", CallingConvention=System.Runtime.InteropServices.CallingConvention.Cdecl)]
-  public static extern unsafe _iobuf* fopen(sbyte* p0, sbyte* p1);
+  public static extern unsafe _iobuf* fopen(sbyte* filename, sbyte* mode);
   [System.Runtime.InteropServices.DllImport("msvcrt.dll", EntryPoint="_stat", CallingConvention=System.Runtime.InteropServices.CallingConvention.Cdecl)]
-  public static extern unsafe int _stat(sbyte* p0, _stat* p1);
+  public static extern unsafe int _stat(sbyte* path, _stat* buffer);
   [System.Runtime.InteropServices.DllImport("msvcrt.dll", EntryPoint="_access", CallingConvention=System.Runtime.InteropServices.CallingConvention.Cdecl)]
-  public static extern unsafe int _access(sbyte* p0, int p1);
+  public static extern unsafe int _access(sbyte* path, int mode);
   [System.Runtime.InteropServices.DllImport("msvcrt.dll", EntryPoint="strstr", CallingConvention=System.Runtime.InteropServices.CallingConvention.Cdecl)]
-  public static extern unsafe sbyte* strstr(sbyte* p0, sbyte* p1);
+  public static extern unsafe sbyte* strstr(sbyte* str, sbyte* substr);
   [System.Runtime.InteropServices.DllImport("msvcrt.dll", EntryPoint="strcmp", CallingConvention=System.Runtime.InteropServices.CallingConvention.Cdecl)]
-  public static extern unsafe int strcmp(sbyte* p0, sbyte* p1);
+  public static extern unsafe int strcmp(sbyte* left, sbyte* right);
   [System.Runtime.InteropServices.DllImport("msvcrt.dll", EntryPoint="fputc", CallingConvention=System.Runtime.InteropServices.CallingConvention.Cdecl)]
-  public static extern unsafe int fputc(int p0, _iobuf* p1);
+  public static extern unsafe int fputc(int ch, _iobuf* stream);
   public static unsafe void* dp_malloc(uint size) {
     void* ret_value;
     ret_value = malloc(size);
