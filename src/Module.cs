@@ -172,67 +172,67 @@ internal partial class Module {
   }
   public static unsafe void dp_read_bool_compressed(byte* @out, uint out_size) {
     uint i;
-    uint out_len;
-    uint file_index;
-    uint unused_length;
-    int num_cmprlit;
-    int bounce_len;
-    uint check_unused;
+    uint value;
+    uint offset_bits;
+    uint max_offset;
+    int is_reference;
+    int j;
+    uint offset_mask;
+    int literal_length;
+    uint copy_pos;
     int copy_length;
-    uint bounce_pos;
-    int copy_pos;
-    uint file_length;
-    unused_length = Convert.ToUInt32(0x1fff);
+    uint array_length;
+    max_offset = Convert.ToUInt32(0x1fff);
     i = 0;
-    file_length = 0;
-    file_length = dp_fetch_bits_func(8) & 0xff;
-    file_length = file_length | ((dp_fetch_bits_func(8) & 0xff) << 8);
-    file_length = file_length | ((dp_fetch_bits_func(8) & 0xff) << 16);
-    file_length = file_length | ((dp_fetch_bits_func(8) & 0xff) << 24);
-    if (file_length > out_size) {
-      file_length = out_size;
+    array_length = 0;
+    array_length = dp_fetch_bits_func(8) & 0xff;
+    array_length = array_length | ((dp_fetch_bits_func(8) & 0xff) << 8);
+    array_length = array_length | ((dp_fetch_bits_func(8) & 0xff) << 16);
+    array_length = array_length | ((dp_fetch_bits_func(8) & 0xff) << 24);
+    if (array_length > out_size) {
+      array_length = out_size;
     }
-    while (i < file_length) {
-      num_cmprlit = unchecked((int)dp_fetch_bits_func(1)) & 1;
-      if (num_cmprlit == 0) {
-        out_len = dp_fetch_bits_func(24);
-        if (file_length - i > 3) {
-          copy_length = 3;
+    while (i < array_length) {
+      is_reference = unchecked((int)dp_fetch_bits_func(1)) & 1;
+      if (is_reference == 0) {
+        value = dp_fetch_bits_func(24);
+        if (array_length - i > 3) {
+          literal_length = 3;
         }
         else {
-          copy_length = Convert.ToInt32(file_length - i);
+          literal_length = Convert.ToInt32(array_length - i);
         }
-        for (bounce_len = 0; bounce_len < copy_length; bounce_len++) {
-          @out[i] = Convert.ToByte(((byte)((byte)((ushort)(((int)(out_len))) & (ushort)255))));
+        for (j = 0; j < literal_length; j++) {
+          @out[i] = Convert.ToByte(((byte)((byte)((ushort)(((int)(value))) & (ushort)255))));
           i++;
-          out_len = out_len >> 8;
+          value = value >> 8;
         }
       }
       else {
-        file_index = 0;
-        if (i > unused_length) {
-          out_len = unused_length;
+        offset_bits = 0;
+        if (i > max_offset) {
+          value = max_offset;
         }
         else {
-          out_len = i;
+          value = i;
         }
-        while (out_len != 0) {
-          file_index++;
-          out_len = out_len >> 1;
+        while (value != 0) {
+          offset_bits++;
+          value = value >> 1;
         }
-        check_unused = unchecked(((uint)((uint)(int.MinValue >> (int)(31 - file_index)))));
-        check_unused = ~check_unused;
-        bounce_pos = check_unused & (uint)(dp_fetch_bits_func((int)file_index));
-        copy_pos = unchecked((int)dp_fetch_bits_func(8)) & 0xff;
-        if (bounce_pos > i) {
+        offset_mask = unchecked(((uint)((uint)(int.MinValue >> (int)(31 - offset_bits)))));
+        offset_mask = ~offset_mask;
+        copy_pos = offset_mask & (uint)(dp_fetch_bits_func((int)offset_bits));
+        copy_length = unchecked((int)dp_fetch_bits_func(8)) & 0xff;
+        if (copy_pos > i) {
           return;
         }
-        bounce_pos = i - bounce_pos;
-        while (copy_pos > 0 && i < out_size) {
-          @out[i] = @out[bounce_pos];
+        copy_pos = i - copy_pos;
+        while (copy_length > 0 && i < out_size) {
+          @out[i] = @out[copy_pos];
           i++;
-          bounce_pos++;
-          copy_pos--;
+          copy_pos++;
+          copy_length--;
         }
       }
     }
