@@ -107,13 +107,13 @@ internal partial class Module {
     byte ret_value;
     ret_value = 0;
     if ((ushort)(ch) >= 48 && (ushort)(ch) <= 57) {
-      ret_value = unchecked(((byte)(ushort)(((ushort)(ch)) - 48)));
+      ret_value = (byte)(ch - 48);
     }
     else if ((ushort)(ch) >= 65 && (ushort)(ch) <= 70) {
-      ret_value = unchecked(((byte)(ushort)(((ushort)(ch)) + 10 - 65)));
+      ret_value = (byte)(ch + 10 - 65);
     }
     else if ((ushort)(ch) >= 97 && (ushort)(ch) <= 102) {
-      ret_value = unchecked(((byte)(ushort)(((ushort)(ch)) + 10 - 97)));
+      ret_value = (byte)(ch + 10 - 97);
     }
     else {
       ret_value = 255;
@@ -135,13 +135,13 @@ internal partial class Module {
     byte ret_value;
     ret_value = Convert.ToByte(0);
     if ((ushort)(ch) >= 48 && (ushort)(ch) <= 57) {
-      ret_value = unchecked(((byte)(ushort)(((ushort)(ch)) - (ushort)48)));
+      ret_value = (byte)(ch - 48);
     }
     else if ((ushort)(ch) >= 65 && (ushort)(ch) <= 90) {
-      ret_value = unchecked(((byte)(ushort)(((ushort)((ushort)(((ushort)(ch)) + (ushort)10))) - (ushort)65)));
+      ret_value = (byte)(ch + 10 - 65);
     }
     else if ((ushort)(ch) >= 97 && (ushort)(ch) <= 122) {
-      ret_value = unchecked(((byte)(ushort)(((ushort)((ushort)(((ushort)(ch)) + (ushort)36))) - (ushort)97)));
+      ret_value = (byte)(ch + 36 - 97);
     }
     else if ((ushort)(ch) == 95) {
       ret_value = Convert.ToByte(62);
@@ -203,7 +203,7 @@ internal partial class Module {
           literal_length = Convert.ToInt32(array_length - i);
         }
         for (j = 0; j < literal_length; j++) {
-          @out[i] = Convert.ToByte(((byte)((byte)((ushort)(((int)(value))) & (ushort)255))));
+          @out[i] = (byte)(value & 255);
           i++;
           value = value >> 8;
         }
@@ -220,9 +220,9 @@ internal partial class Module {
           offset_bits++;
           value = value >> 1;
         }
-        offset_mask = unchecked(((uint)((uint)(int.MinValue >> (int)(31 - offset_bits)))));
+        offset_mask = unchecked((uint)(int.MinValue >> (int)(31 - offset_bits)));
         offset_mask = ~offset_mask;
-        copy_pos = offset_mask & (uint)(dp_fetch_bits_func((int)offset_bits));
+        copy_pos = offset_mask & dp_fetch_bits_func((int)offset_bits);
         copy_length = unchecked((int)dp_fetch_bits_func(8)) & 0xff;
         if (copy_pos > i) {
           return;
@@ -255,7 +255,7 @@ internal partial class Module {
           break;
         }
         if ((int)(*(pRetValue + len)) >= '0' && (int)(*(pRetValue + len)) <= '9') {
-          *(designer_version + i) = unchecked(((sbyte)((int)(*(designer_version + i)) + (((int)(*(pRetValue + len))) - '0') * v)));
+          *(designer_version + i) = unchecked((sbyte)(*(designer_version + i) + (*(pRetValue + len) - '0') * v));
           v = v * Convert.ToInt32(10);
         }
       }
@@ -266,10 +266,10 @@ internal partial class Module {
     int v;
     int i;
     v = 0;
-    for (i = 0; ((ushort)(@string[i])) >= '0' && ((ushort)(@string[i])) <= '9'; i++) {
-      v = v * Convert.ToInt32(10) + (((ushort)(@string[i])) - '0');
+    for (i = 0; @string[i] >= '0' && @string[i] <= '9'; i++) {
+      v = v * 10 + (@string[i] - '0');
     }
-    ret_value = Convert.ToInt32(v);
+    ret_value = v;
     return ret_value;
   }
   public static unsafe uint dp_atoul16(byte* @string) {
@@ -300,8 +300,8 @@ internal partial class Module {
     }
     chr_val = dp_convtohexvalue(chr);
     while ((ushort)(chr_val) != 255) {
-      out_val = out_val * (uint)((ushort)16);
-      out_val = out_val + Convert.ToUInt32(chr_val);
+      out_val = out_val * 16;
+      out_val = out_val + chr_val;
       chr = *string_data;
       string_data = string_data + 1;
       chr_val = dp_convtohexvalue(chr);
@@ -416,12 +416,12 @@ internal partial class Module {
     data = in_byte;
     crc_register = pCrc_register[0];
     for (j = 0; (ushort)(j) < 8; j++) {
-      entry_xor = ((byte)((byte)((byte)(unchecked(((byte)(ushort)((byte)(data) ^ (byte)(crc_register))))) & Convert.ToByte(1))));
-      crc_register = ((ushort)((ushort)(((ushort)(crc_register)) >> 1)));
+      entry_xor = (byte)((data ^ crc_register) & 1);
+      crc_register = (ushort)(crc_register >> 1);
       if (entry_xor != 0) {
-        crc_register = ((ushort)((ushort)((ushort)(crc_register) ^ (ushort)33800)));
+        crc_register = (ushort)(crc_register ^ 33800);
       }
-      data = ((byte)((byte)(((byte)(data)) >> 1)));
+      data = (byte)(data >> 1);
     }
     pCrc_register[0] = crc_register;
   }
@@ -524,7 +524,7 @@ internal partial class Module {
       }
       if (dquote_string != 0 && squote_string == 0 && line_start == 0) {
         start_offset = file_pointer;
-        if (dp_strnicmp(file_buffer + start_offset, pVarName, unchecked(((int)(int)(ulVarLength)))) == 0) {
+        if (dp_strnicmp(file_buffer + start_offset, pVarName, (int)ulVarLength) == 0) {
           rc = dp_fsetpos(start_offset + ulVarLength);
           if (rc != 0) {
             return rc;
@@ -553,7 +553,7 @@ internal partial class Module {
           }
           save_pos = file_pointer - 1;
           length = Convert.ToInt32(((uint)save_pos - file_offset));
-          end_code = unchecked(((byte*)(dp_malloc(unchecked(((uint)(int)(length + 1)))))));
+          end_code = (byte*)dp_malloc((uint)(length + 1));
           if (end_code == null) {
             return Convert.ToInt32(1);
           }
@@ -600,10 +600,10 @@ internal partial class Module {
     byte ret_value;
     ret_value = 32;
     if (ch >= 0 && ch <= 9) {
-      ret_value = unchecked(((byte)(ushort)(((ushort)(ch)) + 48)));
+      ret_value = (byte)(ch + 48);
     }
     else if (ch > 9 && ch <= 15) {
-      ret_value = unchecked(((byte)(ushort)(((ushort)(ch)) + 65 - 10)));
+      ret_value = (byte)(ch + 65 - 10);
     }
     return ret_value;
   }
@@ -653,12 +653,12 @@ internal partial class Module {
     byte_index = ulEnd >> 3;
     bit_index = Convert.ToInt32(ulEnd & 7);
     if (bit_index != 0) {
-      value = Convert.ToUInt32((pBuf[byte_index]) | (((uint)(pBuf[byte_index + 1])) << 8) | (((uint)(pBuf[byte_index + 2])) << 16));
+      value = pBuf[byte_index] | ((uint)pBuf[byte_index + 1] << 8) | ((uint)pBuf[byte_index + 2] << 16);
       value = value >> bit_index;
       value = value & 0xffff;
       return value;
     }
-    return ((uint)(pBuf[byte_index]) | (((uint)(pBuf[byte_index + 1])) << 8));
+    return pBuf[byte_index] | ((uint)pBuf[byte_index + 1] << 8);
   }
   public static unsafe void dp_make_dword(byte* pBuf, uint ulNum) {
     pBuf[0] = unchecked(((byte)(ulNum)));
@@ -667,6 +667,6 @@ internal partial class Module {
     pBuf[3] = unchecked(((byte)(ulNum >> 24)));
   }
   public static unsafe uint dp_get_dword(byte* pBuf) {
-    return Convert.ToUInt32((*pBuf) | (((uint)(pBuf[1])) << 8) | (((uint)(pBuf[2])) << 16) | (((uint)(pBuf[3])) << 24));
+    return *pBuf | ((uint)pBuf[1] << 8) | ((uint)pBuf[2] << 16) | ((uint)pBuf[3] << 24);
   }
 }
