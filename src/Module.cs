@@ -486,7 +486,7 @@ internal partial class Module {
   public static unsafe int dp_read_NOTE_var(byte* f_buffer, uint f_length, byte* pVarName, uint ulVarLength, byte** ppRetVarValue) {
     byte c;
     byte squote_string, dquote_string;
-    byte* end_code;
+    byte* var_value;
     uint start_offset;
     uint file_offset;
     uint save_pos;
@@ -502,7 +502,7 @@ internal partial class Module {
     file_offset = 0;
     save_pos = 0;
     rc = 0;
-    end_code = null;
+    var_value = null;
     ret_val = Convert.ToByte(0);
     c = Convert.ToByte(0);
     file_pointer = Convert.ToUInt32(0);
@@ -553,13 +553,13 @@ internal partial class Module {
           }
           save_pos = file_pointer - 1;
           length = Convert.ToInt32(((uint)save_pos - file_offset));
-          end_code = (byte*)dp_malloc((uint)(length + 1));
-          if (end_code == null) {
+          var_value = (byte*)dp_malloc((uint)(length + 1));
+          if (var_value == null) {
             return Convert.ToInt32(1);
           }
-          ppRetVarValue[0] = end_code;
-          dp_strncpy(end_code, file_buffer + file_offset, length);
-          end_code[length] = 0;
+          ppRetVarValue[0] = var_value;
+          dp_strncpy(var_value, file_buffer + file_offset, length);
+          var_value[length] = 0;
           ret_val = Convert.ToByte(1);
           return Convert.ToInt32(0);
         }
