@@ -373,9 +373,7 @@ internal partial class Module {
     int hit_pos;
     rc = 0;
     hit_pos = 0;
-    rc = 0;
     byte c1, c2;
-    hit_pos = 0;
     right_start = right;
     c1 = dp_to_upper(left[0]);
     c2 = dp_to_upper(right[0]);
@@ -493,7 +491,6 @@ internal partial class Module {
     int length;
     int rc;
     ushort line_start;
-    byte ret_val;
     squote_string = Convert.ToByte(0);
     dquote_string = Convert.ToByte(0);
     line_start = Convert.ToUInt16(0);
@@ -503,15 +500,11 @@ internal partial class Module {
     save_pos = 0;
     rc = 0;
     var_value = null;
-    ret_val = Convert.ToByte(0);
     c = Convert.ToByte(0);
     file_pointer = Convert.ToUInt32(0);
     file_buffer = f_buffer;
     file_length = f_length;
     for (;;) {
-      if (!(((ushort)(ret_val)) == 0)) {
-        break;
-      }
       c = dp_get_char();
       if ((ushort)(c) == 0xff) {
         return Convert.ToInt32(4);
@@ -560,7 +553,6 @@ internal partial class Module {
           ppRetVarValue[0] = var_value;
           dp_strncpy(var_value, file_buffer + file_offset, length);
           var_value[length] = 0;
-          ret_val = Convert.ToByte(1);
           return Convert.ToInt32(0);
         }
         line_start = Convert.ToUInt16(1);
@@ -576,7 +568,6 @@ internal partial class Module {
         line_start = Convert.ToUInt16(0);
       }
     }
-    return Convert.ToInt32(4);
   }
   public static unsafe int dp_afs_getbitvalue(byte* pVar, uint ulBit) {
     int ret_value;
